@@ -696,7 +696,7 @@ public class GameManager : MonoBehaviour {
 		return en;
 	}
 	
-	private void PrepareArrays() {
+	public void PrepareArrays() {
 		
 		_arrayOfDirections = new List<List<EnemyController>>();
 		

@@ -284,9 +284,9 @@ public class PlayerController : MonoBehaviour {
 	// Спавнии суперстрейк
 	void GenerateAndPushBolids()
 	{
-		// Thunderbolt bolids are pooled and moved 100 units in world space by iTween; their
+		// Objects bolids are pooled and moved 100 units in world space by iTween; their
 		// rotation makes the sprite face the way it travels.
-		if(bolidType == StatePersister.BolidType.Thunderbolt)
+		if(bolidType == StatePersister.BolidType.Objects)
 		{
 			GameObject upBolid = null;
 			if(_bolidsPool.TryGetNextObject(attackPointUp.position, Quaternion.identity, out upBolid))

@@ -159,7 +159,7 @@ public class UIManager : MonoBehaviour
         {
             // Back is honoured only on the upgrade overlay, the shop overlay or the end-game
             // screen; during play and on the start screen it does nothing.
-            if (uiAnimator.GetBool("UpgradeToggle") || uiAnimator.GetBool("ShopToggle") || uiAnimator.GetInteger("UIState") == (int)Constants.UIState.EndGameScreenState)
+            if (uiAnimator.GetBool("UpgradeToggle") || uiAnimator.GetBool("ShopToggle") || uiAnimator.GetInteger("UIState") == Constants.kUIStateEndGameScreen)
             {
                 BackButtonPressed();
             }
@@ -228,7 +228,7 @@ public class UIManager : MonoBehaviour
             //This is for back from endgame screen
             StopCoroutine("AnimateEndGameScreenCoinsCorutine");
             Toolbox.Instance.soundManager.StopScoreCountLoop();
-            uiAnimator.SetInteger("UIState", (int)Constants.UIState.StartGameScreenState);
+            uiAnimator.SetInteger("UIState", Constants.kUIStateStartScreen);
             inGameUIObject.SetActive(false);
             gameManager.ReturningToStartScreen();
             // true delays the upgrade button by 0.15 s instead of showing it at once.
@@ -335,7 +335,7 @@ public class UIManager : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(_gameUrl))
         {
-            Application.OpenURL("https://social.example/game-page");
+            Application.OpenURL(_gameUrl);
         }
     }
 
@@ -359,7 +359,7 @@ public class UIManager : MonoBehaviour
     {
         UpdateEndGameScores();
         UpdateVideoButtonVisibility();
-        uiAnimator.SetInteger("UIState", (int)Constants.UIState.EndGameScreenState);
+        uiAnimator.SetInteger("UIState", Constants.kUIStateEndGameScreen);
         // The new-best check waits 0.25 s.
         Invoke("AnimateNewBest", 0.25f);
         bool removedAdsBought = _sp.RemoveAllAdsBought;
@@ -381,7 +381,7 @@ public class UIManager : MonoBehaviour
     public void SwitchToGameplayScreen()
     {
         newBestImage.SetActive(false);
-        uiAnimator.SetInteger("UIState", (int)Constants.UIState.GameplayScreenState);
+        uiAnimator.SetInteger("UIState", Constants.kUIStateGameplayScreen);
         inGameUIObject.SetActive(true);
         UpdateScores();
     }
@@ -402,7 +402,7 @@ public class UIManager : MonoBehaviour
 
     public void FlashProgressBarByHit()
     {
-        if (Toolbox.Instance.statePersister.gameState != Constants.GameState.GameProcess)
+        if (Toolbox.Instance.statePersister.gameState != Constants.GameState.GameRunning)
         {
             return;
         }
