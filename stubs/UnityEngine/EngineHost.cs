@@ -48,7 +48,7 @@ namespace UnityEngine
             set => _persistentDataPath = value;
         }
 
-        public static string Identifier { get; set; } = "com.ralnolor.ff";
+        public static string Identifier { get; set; } = "com.example.game";
 
         public static bool ShowingSplashScreen { get; set; }
 
