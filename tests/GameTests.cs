@@ -442,16 +442,10 @@ public class GameTests
         EngineHost.PersistentDataPath = World.DataPath;
         MainScene.Register();
         EngineHost.ShowingSplashScreen = true;
-        try
-        {
-            EngineHost.LoadScene("Splash");
-            EngineHost.Run(1f);
-            Assert.Null(UnityEngine.Object.FindObjectOfType<StatePersister>());
-        }
-        finally
-        {
-            EngineHost.ShowingSplashScreen = false;
-        }
+        EngineHost.LoadScene("Splash");
+        EngineHost.Run(1f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<StatePersister>());
+        EngineHost.ShowingSplashScreen = false;
         EngineHost.Run(0.2f);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<StatePersister>());
         World.NoExceptions();

@@ -31,19 +31,6 @@ public class ShopTests
         EngineHost.Run(0.1f);
     }
 
-    // The app quit and started again, the servers set up first as their dashboards would be.
-    static void Launch(Action servers)
-    {
-        EngineHost.Quit();
-        EngineHost.Reset();
-        EngineHost.Echo = false;
-        EngineHost.PersistentDataPath = World.DataPath;
-        servers();
-        MainScene.Register();
-        EngineHost.LoadScene("Splash");
-        EngineHost.Run(1f);
-    }
-
     // Plays a round with this score and lets the enemies end it.
     static void Round(int score = 0)
     {
@@ -265,7 +252,7 @@ public class ShopTests
     public void RemoteConfigArrivesOnceTheServerIsReachable()
     {
         World.Start();
-        Launch(() =>
+        World.Restart(() =>
         {
             ParseServer.Reachable = false;
             ParseServer.SetConfig("CoinsForVideo", 40);
@@ -426,17 +413,17 @@ public class ShopTests
     public void PlayServiceCheckedKeyAndNoReportsSignedOut()
     {
         World.Start();
-        Launch(() => PlatformUtils.Supported = false);
+        World.Restart(() => PlatformUtils.Supported = false);
         Assert.True(Social.localUser.authenticated);
         Assert.True(SecurePlayerPrefs.HasKey("PlayServiceChecked"));
-        Launch(() => PlatformUtils.Supported = false);
+        World.Restart(() => PlatformUtils.Supported = false);
         Assert.False(Social.localUser.authenticated);
         Assert.Contains("GC: Sign-In Failed with error GCM: No Play service", EngineHost.Log);
         Round(2);
         World.Do("back");
         Round(3);
         Assert.Empty(PlayGamesPlatform.Scores);
-        Launch(() => { });
+        World.Restart();
         Assert.True(Social.localUser.authenticated);
         Assert.False(SecurePlayerPrefs.HasKey("PlayServiceChecked"));
         World.NoExceptions();

@@ -27,18 +27,19 @@ static class World
         Load(tutorialPassed);
     }
 
-    // The app quit and started again on the same saved data.
-    public static void Restart()
+    // The app quit and started again on the same saved data; servers sets up the stand-ins' state first.
+    public static void Restart(Action servers = null)
     {
         EngineHost.Quit();
-        Load(true);
+        Load(true, servers);
     }
 
-    static void Load(bool tutorialPassed)
+    static void Load(bool tutorialPassed, Action servers = null)
     {
         EngineHost.Reset();
         EngineHost.Echo = false;
         EngineHost.PersistentDataPath = DataPath;
+        servers?.Invoke();
         MainScene.Register();
         EngineHost.LoadScene("Splash");
         for (int i = 0; i < 120 && UnityEngine.Object.FindObjectOfType<StatePersister>() == null; i++)

@@ -89,6 +89,7 @@ namespace UnityEngine
             Input._keys.Clear();
             Input.multiTouchEnabled = true;
             Application.targetFrameRate = -1;
+            ShowingSplashScreen = false;
             Random.InitState(0);
             SetScreen(1080, 1920);
             Social.Active = null;
