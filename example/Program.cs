@@ -12,8 +12,9 @@ public static class Program
     static void Main()
     {
         EngineHost.Reset();
-        EngineHost.PersistentDataPath = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "arcade-example");
+        UnityEngine.Random.InitState(Environment.TickCount);
+        EngineHost.PersistentDataPath = Path.Combine(Environment.GetFolderPath(
+            Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "arcade-example");
         Directory.CreateDirectory(EngineHost.PersistentDataPath);
         MainScene.Register();
         EngineHost.LoadScene("Splash");

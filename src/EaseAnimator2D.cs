@@ -10,7 +10,7 @@ public enum EaseAnimator2D
 }
 
 /// <summary>
-/// Curve shapes used by Easing; Pow raises progress to Easing.rate.
+/// Curve shapes used by Easing.
 /// </summary>
 public enum Graph
 {

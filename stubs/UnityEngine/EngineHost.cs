@@ -41,7 +41,7 @@ namespace UnityEngine
         {
             get
             {
-                var path = _persistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Identifier);
+                var path = _persistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), Identifier);
                 Directory.CreateDirectory(path);
                 return path;
             }
