@@ -20,7 +20,9 @@ public class ButtonObjectsMover : MonoBehaviour {
     void FixDefPoses() {
         _defPoses = new Vector2[objectsToMove.Length];
         for (int i=0; i < objectsToMove.Length; i++) {
-            _defPoses[i] = objectsToMove[i].GetComponent<RectTransform>().anchoredPosition;
+            if (objectsToMove[i] != null) {
+                _defPoses[i] = objectsToMove[i].GetComponent<RectTransform>().anchoredPosition;
+            }
         }
     }
 

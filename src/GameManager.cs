@@ -524,14 +524,15 @@ public class GameManager : MonoBehaviour {
 
 	private IEnumerator AfterStrikePause() {
 		
-		// An infinite countdown stops Update from stepping during the pause; MakeStep below
-		// restarts the timer.
+		// An infinite countdown stops Update from stepping during the pause; it is zeroed before
+		// MakeStep below, so a step that ends early is taken again next frame.
 		_timeToNextStep = float.PositiveInfinity;
 		
 		yield return new WaitForSeconds (1.0f);
 		
 		Camera.main.gameObject.GetComponent<Animator> ().enabled = false;
 
+		_timeToNextStep = 0;
 		MakeStep ();
 	}
 

@@ -227,31 +227,37 @@ public class PlayerController : MonoBehaviour {
 	public void AnimateHitLeft()
 	{
 		GameObject effect;
-		// The result of TryGetNextObject is not checked, so an exhausted pool leaves effect null
-		// at the next line.
-		attackEffectsPool.TryGetNextObject(attackPointRight.position, Quaternion.identity, out effect);
-		effect.GetComponent<Animator>().SetTrigger("AttackLeft");
+		if(attackEffectsPool.TryGetNextObject(attackPointRight.position, Quaternion.identity, out effect))
+		{
+			effect.GetComponent<Animator>().SetTrigger("AttackLeft");
+		}
 		_anim.SetTrigger("CharHitLeft");
 	}
 	public void AnimateHitRight()
 	{
 		GameObject effect;
-		attackEffectsPool.TryGetNextObject(attackPointLeft.position, Quaternion.identity, out effect);
-		effect.GetComponent<Animator>().SetTrigger("AttackRight");
+		if(attackEffectsPool.TryGetNextObject(attackPointLeft.position, Quaternion.identity, out effect))
+		{
+			effect.GetComponent<Animator>().SetTrigger("AttackRight");
+		}
 		_anim.SetTrigger("CharHitRight");
 	}
 	public void AnimateHitUp()
 	{
 		GameObject effect;
-		attackEffectsPool.TryGetNextObject(attackPointUp.position, Quaternion.identity, out effect);
-		effect.GetComponent<Animator>().SetTrigger("AttackUp");
+		if(attackEffectsPool.TryGetNextObject(attackPointUp.position, Quaternion.identity, out effect))
+		{
+			effect.GetComponent<Animator>().SetTrigger("AttackUp");
+		}
 		_anim.SetTrigger("CharHitUp");
 	}
 	public void AnimateHitDown()
 	{
 		GameObject effect;
-		attackEffectsPool.TryGetNextObject(attackPointDown.position, Quaternion.identity, out effect);
-		effect.GetComponent<Animator>().SetTrigger("AttackDown");
+		if(attackEffectsPool.TryGetNextObject(attackPointDown.position, Quaternion.identity, out effect))
+		{
+			effect.GetComponent<Animator>().SetTrigger("AttackDown");
+		}
 		_anim.SetTrigger("CharHitDown");
 	}
 	#endregion

@@ -71,6 +71,7 @@ public class ProgressBarController : MonoBehaviour {
 		// Repeats until FullBarLoaded stops it. Calling this again before stopping adds a second
 		// repeat and doubles the drain.
 		InvokeRepeating("DecProgressByOne", 0.0f, _timeIntervalToDecrement);
+		_decrementing = true;
 	}
 
 	public void StopDecrementingProgress()
@@ -79,6 +80,7 @@ public class ProgressBarController : MonoBehaviour {
 		{
 			CancelInvoke("DecProgressByOne");
 		}
+		_decrementing = false;
 	}
 
 	public void AddProgressByKill()

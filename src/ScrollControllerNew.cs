@@ -79,8 +79,8 @@ public class ScrollControllerNew : MonoBehaviour
         // moved, whatever the screen size.
         _dragFactor = Screen.width / transform.GetComponent<RectTransform>().root.
             GetComponent<CanvasScaler>().referenceResolution.x;
-        MoveToObject(_sp.CurrentCharIndex);
         _currentShopCharIndex = _sp.CurrentCharIndex;
+        MoveToObject(_sp.CurrentCharIndex);
     }
 
     void Update()
@@ -146,7 +146,7 @@ public class ScrollControllerNew : MonoBehaviour
                         distance = Screen.width * 0.04f;
                     }
                 }
-                _spiningSpeed = distance;
+                _spiningSpeed = distance / _dragFactor;
                 _scrollState = ScrollState.Spinnig;
             }
             else

@@ -25,6 +25,6 @@ public class SpaceLilyController : MonoBehaviour
         // Moves _moveAmplFactor units at most from the start; _startOffset shifts the phase so
         // copies move out of step.
         var newY = _defPos.y + _moveAmplFactor * Mathf.Sin(Time.time + _startOffset);
-        _tr.position = new Vector3(_defPos.x, newY);
+        _tr.position = new Vector3(_defPos.x, newY, _defPos.z);
     }
 }

@@ -172,9 +172,9 @@ public class StatePersister : MonoBehaviour
         }
         set
         {
-            // A value is reported only when it beats an existing stored one, so the first ever
-            // write is never reported. The value is stored even when it is smaller.
-            if(SecPlayerPrefs.SecurePlayerPrefs.HasKey(kBestScorePrefsKey) && SecPlayerPrefs.SecurePlayerPrefs.GetInt(kBestScorePrefsKey) < value)
+            // A value is reported only when it beats the stored one (0 when none is stored yet).
+            // The value is stored even when it is smaller.
+            if(BestScore < value)
             {
                 ReportBestScore(value);
             }
@@ -199,8 +199,8 @@ public class StatePersister : MonoBehaviour
         }
         set
         {
-            // Same rule as BestScore: only an increase over an existing stored total is reported.
-            if (SecPlayerPrefs.SecurePlayerPrefs.HasKey(kTotalScorePrefsKey) && SecPlayerPrefs.SecurePlayerPrefs.GetInt(kTotalScorePrefsKey) < value)
+            // Same rule as BestScore: only an increase over the stored total is reported.
+            if (TotalScore < value)
             {
                 ReportTotalScore(value);
             }

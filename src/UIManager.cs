@@ -726,6 +726,7 @@ public class UIManager : MonoBehaviour
         endgameTotalCoinsText.text = fromValue.ToString();
         _fromCoins = fromValue;
         _toCoins = toValue;
+        StopCoroutine("AnimateEndGameScreenCoinsCorutine");
         StartCoroutine("AnimateEndGameScreenCoinsCorutine");
     }
 

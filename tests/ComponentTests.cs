@@ -445,6 +445,10 @@ public class ComponentTests
         var lily = Find("SpaceLily").transform;
         Assert.Equal(Mathf.Sin(Time.time), lily.position.y, 4);
         Assert.Equal(0f, lily.position.x);
+        var deep = new GameObject("DeepLily", typeof(SpaceLilyController)).transform;
+        deep.position = new Vector3(1, 2, 5);
+        EngineHost.Frame();
+        Assert.Equal(5f, deep.position.z);
         Assert.Contains("16.7 ms (60 fps)", EngineHost.Labels);
         EngineHost.Frame(0.1f);
         Assert.Contains("25.0 ms (40 fps)", EngineHost.Labels);

@@ -313,6 +313,15 @@ public class GameTests
         Assert.False(Killed(outside));
         Assert.True(Punches[0].isPlaying);
         Assert.Equal(2, Gm.currentScore);
+        // Rapid hits while every attack effect of a fixed pool still shows: the hit still lands.
+        Gm.playerController.attackEffectsPool.AutoResize = false;
+        for (int i = 0; i < 8; i++)
+        {
+            Swipe((int)Dir.kEnemyUp);
+        }
+        var last = Put(Dir.kEnemyUp, 3);
+        Swipe((int)Dir.kEnemyUp);
+        Assert.True(Killed(last));
         World.NoExceptions();
     }
 
@@ -431,6 +440,14 @@ public class GameTests
         EngineHost.Frame();
         Assert.Same(far, World.Lanes[(int)Dir.kEnemyUp][1]);
         Assert.True(World.Get<float>(Gm, "_timeToNextStep") > 0);
+        // The step that ends a super strike pause may end its turn at once too; the next frame steps again.
+        Frozen();
+        near = Put(Dir.kEnemyLeft, 2);
+        far = Put(Dir.kEnemyUp, 0);
+        Gm.ActivateAfterStrikePause();
+        Wait(() => World.Lanes[(int)Dir.kEnemyLeft][3] == near, 2);
+        EngineHost.Frame();
+        Assert.Same(far, World.Lanes[(int)Dir.kEnemyUp][1]);
         World.NoExceptions();
     }
 

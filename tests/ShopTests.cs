@@ -219,7 +219,8 @@ public class ShopTests
     {
         World.Start();
         Round(3);
-        Assert.Empty(PlayGamesPlatform.Scores);
+        Assert.Equal(3, PlayGamesPlatform.Scores["lb_best_score"]);
+        Assert.Equal(3, PlayGamesPlatform.Scores["lb_total_score"]);
         World.Do("back");
         Round(5);
         Assert.Equal(5, PlayGamesPlatform.Scores["lb_best_score"]);
