@@ -152,7 +152,7 @@ public class Constants
     public const int kUIStateEndGameScreen = 2;
 
     /// <summary>
-    /// Trigger names, not values for the UIState integer.
+    /// Bool names, not values for the UIState integer.
     /// </summary>
     public const string kUIStateShopScreenToggle = "ShopToggle";
     public const string kUIStateUpgradeScreenToggle = "UpgradeToggle";

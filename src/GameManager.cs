@@ -171,7 +171,7 @@ public class GameManager : MonoBehaviour {
 		playerController.ResetChar ();
 
 		// The first step is delayed by 0.3 s; Update's countdown still runs on its own timer.
-		Invoke ("MakeStep", 0.3f);
+		Invoke ("MakeStep", Constants.kInitialDelayForSteps);
 	}
 
 	public void StopGame() {

@@ -80,13 +80,13 @@ public class PlayerController : MonoBehaviour {
 			}
 
 			_currentCharIndex = charIndex;
-			_anim.SetInteger("CharNumber", charIndex);
+			_anim.SetInteger(Constants.kCharNumber, charIndex);
 			// Sixteen objects covers two eight-way volleys; the two trailing flags are passed as
 			// true, which lets the pool grow as asked.
 			_bolidsPool = EZObjectPool.CreateObjectPool(_sp.chars[_currentCharIndex].bolid, "BolidsPool", 16, true, true);
 		}
-		_anim.SetInteger("CharAction", 0);
-		_anim.SetTrigger("ResetChar");
+		_anim.SetInteger(Constants.kCharAction, Constants.kCharActionAlive);
+		_anim.SetTrigger(Constants.kResetCharTrigger);
 		// This reads the persisted current index, not charIndex, so it only matches the animator
 		// when the two agree.
 		bolidType = _sp.chars[_sp.CurrentCharIndex].bolidType;
@@ -115,7 +115,7 @@ public class PlayerController : MonoBehaviour {
 
 	public void Die(EnemyController.EnemyDirection deadFromDir, float delay)
 	{
-		_anim.SetInteger("CharAction", 5);
+		_anim.SetInteger(Constants.kCharAction, Constants.kCharActionDead);
 		GetComponent<SpriteRenderer>().sortingLayerName = "FlyingPlayer";
 		
 		// randPos falls in [-3, 4) and is then scaled to [-0.25, 0.45); e.g. 1.0 becomes 0.15 of
@@ -229,36 +229,36 @@ public class PlayerController : MonoBehaviour {
 		GameObject effect;
 		if(attackEffectsPool.TryGetNextObject(attackPointRight.position, Quaternion.identity, out effect))
 		{
-			effect.GetComponent<Animator>().SetTrigger("AttackLeft");
+			effect.GetComponent<Animator>().SetTrigger(Constants.kAttackEffectLeftTrigger);
 		}
-		_anim.SetTrigger("CharHitLeft");
+		_anim.SetTrigger(Constants.kCharActionHitLeftTrigger);
 	}
 	public void AnimateHitRight()
 	{
 		GameObject effect;
 		if(attackEffectsPool.TryGetNextObject(attackPointLeft.position, Quaternion.identity, out effect))
 		{
-			effect.GetComponent<Animator>().SetTrigger("AttackRight");
+			effect.GetComponent<Animator>().SetTrigger(Constants.kAttackEffectRightTrigger);
 		}
-		_anim.SetTrigger("CharHitRight");
+		_anim.SetTrigger(Constants.kCharActionHitRightTrigger);
 	}
 	public void AnimateHitUp()
 	{
 		GameObject effect;
 		if(attackEffectsPool.TryGetNextObject(attackPointUp.position, Quaternion.identity, out effect))
 		{
-			effect.GetComponent<Animator>().SetTrigger("AttackUp");
+			effect.GetComponent<Animator>().SetTrigger(Constants.kAttackEffectUpTrigger);
 		}
-		_anim.SetTrigger("CharHitUp");
+		_anim.SetTrigger(Constants.kCharActionHitUpTrigger);
 	}
 	public void AnimateHitDown()
 	{
 		GameObject effect;
 		if(attackEffectsPool.TryGetNextObject(attackPointDown.position, Quaternion.identity, out effect))
 		{
-			effect.GetComponent<Animator>().SetTrigger("AttackDown");
+			effect.GetComponent<Animator>().SetTrigger(Constants.kAttackEffectDownTrigger);
 		}
-		_anim.SetTrigger("CharHitDown");
+		_anim.SetTrigger(Constants.kCharActionHitDownTrigger);
 	}
 	#endregion
 
@@ -274,13 +274,13 @@ public class PlayerController : MonoBehaviour {
 
 		for(int i = 0; i < kNumberOfSuperStrikes; ++i)
 		{
-			_anim.SetTrigger("CharSuper");
+			_anim.SetTrigger(Constants.kCharActionSuperTrigger);
 			ShakeCamera.Invoke();
 			GenerateAndPushBolids();
 			// Enemy arrays are cleared after each volley, so enemies that came in during the pause
 			// are swept too.
 			ClearEnemyArrays.Invoke();
-			yield return new WaitForSeconds(0.4f);
+			yield return new WaitForSeconds(Constants.kSuperStrikePause);
 		}
 		
 		ActivateAfterStrikePause.Invoke();

@@ -53,7 +53,7 @@ public class ProgressBarController : MonoBehaviour {
 		// last one.
 		CancelInvoke("FlashBarOff");
         progressImage.sprite = superProgressBarSprite;
-        Invoke("FlashBarOff", 0.1f);
+        Invoke("FlashBarOff", Constants.kProgressBarFlashDuration);
 	}
 
 	public void StartDecrementingProgress()

@@ -350,13 +350,13 @@ public class StatePersister : MonoBehaviour
             float value;
             // Each config lookup falls back to a built-in default when the key is absent. _pm must
             // be assigned in the Inspector.
-            if (_pm.config.TryGetValue("ConnectTimeout", out value))
+            if (_pm.config.TryGetValue(Constants.kConnectRetryTimeParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return 3.0f;
+                return Constants.kConnectRetryTimeParseDefaultValue;
             }
         }
     }
@@ -366,13 +366,13 @@ public class StatePersister : MonoBehaviour
         get
         {
             float value;
-            if (_pm.config.TryGetValue("LogPurchaseFactor", out value))
+            if (_pm.config.TryGetValue(Constants.kLogPurchaseFactorParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return 0.7f;
+                return Constants.kLogPurchaseFactorParseDefaultValue;
             }
         }
     }
@@ -382,13 +382,13 @@ public class StatePersister : MonoBehaviour
         get
         {
             float value;
-            if (_pm.config.TryGetValue("MinimumGameTurnInterval", out value))
+            if (_pm.config.TryGetValue(Constants.kMinimumGameTurnIntervalParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return 0.2f;
+                return Constants.kMinimumGameTurnIntervalParseDefaultValue;
             }
         }
     }
@@ -398,7 +398,7 @@ public class StatePersister : MonoBehaviour
         get
         {
             List<object> value;
-            var fetched = _pm.config.TryGetValue("CoinPrices", out value);
+            var fetched = _pm.config.TryGetValue(Constants.kCoinPricesKey, out value);
 
             if (fetched)
             {
@@ -476,13 +476,13 @@ public class StatePersister : MonoBehaviour
         get
         {
             int value;
-            if (_pm.config.TryGetValue("CoinsForVideo", out value))
+            if (_pm.config.TryGetValue(Constants.kCoinsForVideoParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return 100;
+                return Constants.kCoinsForVideoParseDefaultValue;
             }
         }
     }
@@ -492,13 +492,13 @@ public class StatePersister : MonoBehaviour
         get
         {
             float value;
-            if (_pm.config.TryGetValue("GetCoinFactor", out value))
+            if (_pm.config.TryGetValue(Constants.kGetCoinFactorParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return 0.3f;
+                return Constants.kGetCoinFactorParseDefaultValue;
             }
         }
     }
@@ -508,13 +508,13 @@ public class StatePersister : MonoBehaviour
         get
         {
             float value;
-            if (_pm.config.TryGetValue("TimeIntervalToDecSuperStrikeProgress", out value))
+            if (_pm.config.TryGetValue(Constants.kTimeIntervalToDecSuperStrikeProgressParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return 0.09f;
+                return Constants.kTimeIntervalToDecSuperStrikeProgressParseDefaultValue;
             }
         }
     }
@@ -526,13 +526,13 @@ public class StatePersister : MonoBehaviour
             float value;
             // The key string differs from the property name and must match the config entry
             // exactly.
-            if (_pm.config.TryGetValue("ProcentOfProgressAddKill", out value))
+            if (_pm.config.TryGetValue(Constants.kProcentOfProgressAddKillParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return 6f;
+                return Constants.kProcentOfProgressAddKillParseDefaultValue;
             }
         }
     }
@@ -542,13 +542,13 @@ public class StatePersister : MonoBehaviour
         get
         {
             float value;
-            if (_pm.config.TryGetValue("LastChanceTime", out value))
+            if (_pm.config.TryGetValue(Constants.kLastChanceTimeParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return 0.1f;
+                return Constants.kLastChanceTimeParseDefaultValue;
             }
         }
     }
@@ -558,13 +558,13 @@ public class StatePersister : MonoBehaviour
         get
         {
             string value;
-            if (_pm.config.TryGetValue("URLForSharingAndroid", out value))
+            if (_pm.config.TryGetValue(Constants.kURLForSharingAndroidParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return "https://play.google.com/store/apps/details?id=com.ralnolor.ff";
+                return Constants.kURLForSharingAndroidDefaultValue;
             }
         }
     }
@@ -582,14 +582,14 @@ public class StatePersister : MonoBehaviour
         get
         {
             string value;
-            if (_pm.config.TryGetValue("TextForSharing", out value))
+            if (_pm.config.TryGetValue(Constants.kTextForSharingParseKey, out value))
             {
                 return value;
             }
             else
             {
                 // {0} is a composite format slot for the score.
-                return "I've got {0} score in Fist of Fury, can you beat it? #fistoffury #ralnolor";
+                return Constants.kTextForSharingDefaultValue;
             }
         }
     }
@@ -599,13 +599,13 @@ public class StatePersister : MonoBehaviour
         get
         {
             string value;
-            if (_pm.config.TryGetValue("FBFollowUsURL", out value))
+            if (_pm.config.TryGetValue(Constants.kFBFollowUsURLParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return "https://www.facebook.com/Ralnolor/";
+                return Constants.kFBFollowUsURLParseDefaultValue;
             }
         }
     }
@@ -615,13 +615,13 @@ public class StatePersister : MonoBehaviour
         get
         {
             int value;
-            if (_pm.config.TryGetValue("EarnButtonPeriod", out value))
+            if (_pm.config.TryGetValue(Constants.kEarnButtonPeriodParseKey, out value))
             {
                 return value;
             }
             else
             {
-                return 1;
+                return Constants.kEarnButtonPeriodDefaultValue;
             }
         }
     }

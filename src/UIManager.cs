@@ -159,7 +159,7 @@ public class UIManager : MonoBehaviour
         {
             // Back is honoured only on the upgrade overlay, the shop overlay or the end-game
             // screen; during play and on the start screen it does nothing.
-            if (uiAnimator.GetBool("UpgradeToggle") || uiAnimator.GetBool("ShopToggle") || uiAnimator.GetInteger("UIState") == Constants.kUIStateEndGameScreen)
+            if (uiAnimator.GetBool(Constants.kUIStateUpgradeScreenToggle) || uiAnimator.GetBool(Constants.kUIStateShopScreenToggle) || uiAnimator.GetInteger(Constants.kUIState) == Constants.kUIStateEndGameScreen)
             {
                 BackButtonPressed();
             }
@@ -198,7 +198,7 @@ public class UIManager : MonoBehaviour
         Toolbox.Instance.soundManager.PlayTapSound();
         Toolbox.Instance.soundManager.StopScoreCountLoop();
         newBestImage.SetActive(false);
-        uiAnimator.SetBool("ShopToggle", true);
+        uiAnimator.SetBool(Constants.kUIStateShopScreenToggle, true);
         UpdateShopButtons();
         UpdateAllCoinsInShop();
     }
@@ -219,16 +219,16 @@ public class UIManager : MonoBehaviour
     {
         Toolbox.Instance.soundManager.PlayTapSound();
         settButtonController.HideSettingsButton();
-        if (uiAnimator.GetBool("UpgradeToggle"))
+        if (uiAnimator.GetBool(Constants.kUIStateUpgradeScreenToggle))
         {
-            uiAnimator.SetBool("UpgradeToggle", false);
+            uiAnimator.SetBool(Constants.kUIStateUpgradeScreenToggle, false);
         }
-        else if (!uiAnimator.GetBool("ShopToggle"))
+        else if (!uiAnimator.GetBool(Constants.kUIStateShopScreenToggle))
         {
             //This is for back from endgame screen
             StopCoroutine("AnimateEndGameScreenCoinsCorutine");
             Toolbox.Instance.soundManager.StopScoreCountLoop();
-            uiAnimator.SetInteger("UIState", Constants.kUIStateStartScreen);
+            uiAnimator.SetInteger(Constants.kUIState, Constants.kUIStateStartScreen);
             inGameUIObject.SetActive(false);
             gameManager.ReturningToStartScreen();
             // true delays the upgrade button by 0.15 s instead of showing it at once.
@@ -236,7 +236,7 @@ public class UIManager : MonoBehaviour
         }
         else
         {
-            uiAnimator.SetBool("ShopToggle", false);
+            uiAnimator.SetBool(Constants.kUIStateShopScreenToggle, false);
         }
     }
 
@@ -255,7 +255,7 @@ public class UIManager : MonoBehaviour
     public void UpgradeButtonPressed()
     {
         Toolbox.Instance.soundManager.PlayTapSound();
-        uiAnimator.SetBool("UpgradeToggle", true);
+        uiAnimator.SetBool(Constants.kUIStateUpgradeScreenToggle, true);
         UpdateUpgradeScreenButtons();
     }
 
@@ -359,7 +359,7 @@ public class UIManager : MonoBehaviour
     {
         UpdateEndGameScores();
         UpdateVideoButtonVisibility();
-        uiAnimator.SetInteger("UIState", Constants.kUIStateEndGameScreen);
+        uiAnimator.SetInteger(Constants.kUIState, Constants.kUIStateEndGameScreen);
         // The new-best check waits 0.25 s.
         Invoke("AnimateNewBest", 0.25f);
         bool removedAdsBought = _sp.RemoveAllAdsBought;
@@ -381,7 +381,7 @@ public class UIManager : MonoBehaviour
     public void SwitchToGameplayScreen()
     {
         newBestImage.SetActive(false);
-        uiAnimator.SetInteger("UIState", Constants.kUIStateGameplayScreen);
+        uiAnimator.SetInteger(Constants.kUIState, Constants.kUIStateGameplayScreen);
         inGameUIObject.SetActive(true);
         UpdateScores();
     }
@@ -741,12 +741,11 @@ public class UIManager : MonoBehaviour
         int curCoins = _fromCoins;
         int diff = _toCoins - _fromCoins;
 
-        float interval = 0.05f;
-        float wantedTimeToCoutCoins = 1f;
+        float interval = Constants.kEndGameCoinsAnimationInterval;
         float timeToCount = diff * interval;
-        if (timeToCount > wantedTimeToCoutCoins)
+        if (timeToCount > Constants.kEndGameCoinsAnimationMaxPeriod)
         {
-            interval = interval / (timeToCount / wantedTimeToCoutCoins);
+            interval = interval / (timeToCount / Constants.kEndGameCoinsAnimationMaxPeriod);
         }
 
         yield return new WaitForSeconds(0.15f);
