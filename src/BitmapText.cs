@@ -111,8 +111,7 @@ public class BitmapText : MonoBehaviour {
                 charObjects[i] = newObj;
                 _charPositions[i] = newObj.transform.localPosition;
             } else {
-                // Also reached when no object is created; with the shown code newObj is never null
-                // here, so this only happens for spaces.
+                // CreateOneCharFromSymbol never returns null, so only spaces come here.
                 _allWidth += spaceSpacing;
             }
         }

@@ -9,10 +9,6 @@ public class Constants
     public enum GameState
     {
         GameRunning,
-        /// <summary>
-        /// Members of these enums are used by their names only in the files shown; no numeric
-        /// values are relied on here.
-        /// </summary>
         GamePerformingSuperStrike,
         GameStartScreen,
         GameDead,

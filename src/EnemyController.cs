@@ -225,7 +225,7 @@ public class EnemyController : MonoBehaviour {
     /// </summary>
     private void ProduceCoinIfNeeded() {
         if (coin != null) {
-            GameObject coinObj = (GameObject)Instantiate(coin, transform.position, Quaternion.identity);
+            GameObject coinObj = Instantiate(coin, transform.position, Quaternion.identity);
 
             int shiftDirectionSign = UnityEngine.Random.Range(0, 2);
             if (shiftDirectionSign == 0)

@@ -304,7 +304,7 @@ public class GameManager : MonoBehaviour {
 		// Slot 3 is checked first, then slot 2, so one swipe kills at most one enemy, the nearest
 		// in that lane.
 		int lastPlace = 3;
-		int secondPlace = 4;
+		int lanesCount = 4;
 		
 		if (!_sp.readyForSuperStrike) {
 
@@ -312,7 +312,7 @@ public class GameManager : MonoBehaviour {
 
 			// The loop over all four lanes only acts where i matches direction; it is the same as
 			// checking that lane's slot 3 directly.
-			for (int i = 0; i < secondPlace; i++) {
+			for (int i = 0; i < lanesCount; i++) {
 
 				if (_arrayOfDirections [i] [lastPlace] != null && i == (int)direction) {
 				

@@ -3,7 +3,7 @@ using UnityEngine;
 [RequireComponent (typeof (SpriteRenderer))]
 public class OverlayController : MonoBehaviour {
     private SpriteRenderer _spr;
-    private StatePersister _sm;
+    private StatePersister _sp;
 
     //Options
     public float resizeFactor = 1.1f;
@@ -19,7 +19,7 @@ public class OverlayController : MonoBehaviour {
     void Awake () {
         _spr = GetComponent<SpriteRenderer>();
         // Fetched in Awake, so the Toolbox singleton must exist before this object wakes.
-        _sm = Singleton<Toolbox>.Instance.statePersister;
+        _sp = Singleton<Toolbox>.Instance.statePersister;
     }
 
     void Start () {
@@ -31,7 +31,7 @@ public class OverlayController : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         if (autoDisableSprite) {
-            if (_sm.readyForSuperStrike) {
+            if (_sp.readyForSuperStrike) {
                 _spr.enabled = true;
             } else {
                 _spr.enabled = false;

@@ -391,14 +391,14 @@ public class PlayerController : MonoBehaviour {
 			GameObject[] bolids = _sp.GetCurrentCharInfo().multiBolids;
 			for(int i = 0; i < bolids.Length; ++i)
 			{
-                GameObject upBolid = Instantiate(bolids[i], attackPointUp.position, Quaternion.identity) as GameObject;
-				GameObject upRightBolid = Instantiate(bolids[i], attackPointUpRight.position, Quaternion.identity) as GameObject;
-				GameObject rightBolid = Instantiate(bolids[i], attackPointRight.position, Quaternion.identity) as GameObject;
-				GameObject downRightBolid = Instantiate(bolids[i], attackPointDownRight.position, Quaternion.identity) as GameObject;
-				GameObject downBolid = Instantiate(bolids[i], attackPointDown.position, Quaternion.identity) as GameObject;
-				GameObject downLeftBolid = Instantiate(bolids[i], attackPointDownLeft.position, Quaternion.identity) as GameObject;
-				GameObject leftBolid = Instantiate(bolids[i], attackPointLeft.position, Quaternion.identity) as GameObject;
-				GameObject upLeftBolid = Instantiate(bolids[i], attackPointUpLeft.position, Quaternion.identity) as GameObject;
+                GameObject upBolid = Instantiate(bolids[i], attackPointUp.position, Quaternion.identity);
+				GameObject upRightBolid = Instantiate(bolids[i], attackPointUpRight.position, Quaternion.identity);
+				GameObject rightBolid = Instantiate(bolids[i], attackPointRight.position, Quaternion.identity);
+				GameObject downRightBolid = Instantiate(bolids[i], attackPointDownRight.position, Quaternion.identity);
+				GameObject downBolid = Instantiate(bolids[i], attackPointDown.position, Quaternion.identity);
+				GameObject downLeftBolid = Instantiate(bolids[i], attackPointDownLeft.position, Quaternion.identity);
+				GameObject leftBolid = Instantiate(bolids[i], attackPointLeft.position, Quaternion.identity);
+				GameObject upLeftBolid = Instantiate(bolids[i], attackPointUpLeft.position, Quaternion.identity);
 
 				upBolid.name = "UpBolid";
 				upBolid.transform.Rotate(0f, 0f, -90f);

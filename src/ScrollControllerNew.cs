@@ -60,8 +60,8 @@ public class ScrollControllerNew : MonoBehaviour
     {
         _sm = Singleton<Toolbox>.Instance.soundManager;
         _sp = Singleton<Toolbox>.Instance.statePersister;
-        _elementWidth = _objects[0].GetComponent<RectTransform>().sizeDelta.x;
-        _selfWidth = transform.GetComponent<RectTransform>().root.GetComponent<RectTransform>().sizeDelta.x;
+        _elementWidth = _objects[0].sizeDelta.x;
+        _selfWidth = transform.root.GetComponent<RectTransform>().sizeDelta.x;
         // Total strip width, e.g. 5 cards of 100 with spacing 16 give 5*100 + 4*16 = 564.
         _allObjectsWidth = _elementWidth * _objects.Length + _spacing * (_objects.Length - 1);
     }
@@ -77,7 +77,7 @@ public class ScrollControllerNew : MonoBehaviour
         _rightBorder = _selfWidth + (_allObjectsWidth - _selfWidth) - _elementWidth / 2f;
         // Converts pointer pixels into canvas units so a drag moves cards as far as the finger
         // moved, whatever the screen size.
-        _dragFactor = Screen.width / transform.GetComponent<RectTransform>().root.
+        _dragFactor = Screen.width / transform.root.
             GetComponent<CanvasScaler>().referenceResolution.x;
         _currentShopCharIndex = _sp.CurrentCharIndex;
         MoveToObject(_sp.CurrentCharIndex);
@@ -230,13 +230,13 @@ public class ScrollControllerNew : MonoBehaviour
             obj.anchoredPosition = newPos;
         }
         ScaleElements();
-        int isInCenter = GetNearestToCenterCharIndex();
+        int nearestIndex = GetNearestToCenterCharIndex();
         // The slider sound and event fire only when the centred card changes, not on every frame
         // of movement.
-        if (_currentShopCharIndex != isInCenter)
+        if (_currentShopCharIndex != nearestIndex)
         {
             _sm.PlaySliderSound();
-            _currentShopCharIndex = isInCenter;
+            _currentShopCharIndex = nearestIndex;
             if (onCharChangedInShop != null)
                 onCharChangedInShop(_currentShopCharIndex);
         }

@@ -449,23 +449,23 @@ public class UIManager : MonoBehaviour
     {
         // The icon is written once to persistent storage and reused on later shares, since the
         // share call takes a file path.
-        string _imagePath = Application.persistentDataPath + "/icon.jpg";
+        string imagePath = Application.persistentDataPath + "/icon.jpg";
 
-        if (!File.Exists(_imagePath))     // if this file doesn't exist, write it
+        if (!File.Exists(imagePath))     // if this file doesn't exist, write it
         {
             MyDebug.Log("UIM: Image file not found, writing new one");
-            byte[] PNGBytes = _icon.EncodeToJPG();
-            MyDebug.Log("UIM: Encoded to " + PNGBytes.Length + " bytes");
-            File.WriteAllBytes(_imagePath, PNGBytes);
+            byte[] jpgBytes = _icon.EncodeToJPG();
+            MyDebug.Log("UIM: Encoded to " + jpgBytes.Length + " bytes");
+            File.WriteAllBytes(imagePath, jpgBytes);
             MyDebug.Log("UIM: file closed");
         }
 
-        MyDebug.Log("UIM: image path " + _imagePath);
+        MyDebug.Log("UIM: image path " + imagePath);
 
         // TextForSharing is a format string; {0} gets the current score.
-        string string_text = string.Format(Toolbox.Instance.statePersister.TextForSharing, gameManager.currentScore);
+        string text = string.Format(Toolbox.Instance.statePersister.TextForSharing, gameManager.currentScore);
         string tURLforAndroidShare = Toolbox.Instance.statePersister.URLForSharingAndroid;
-        GetComponent<NativeShare>().Share(string_text, _imagePath, tURLforAndroidShare, string.Empty);
+        GetComponent<NativeShare>().Share(text, imagePath, tURLforAndroidShare, string.Empty);
     }
 
     public void MusicButtonPressed()
