@@ -87,7 +87,6 @@ public class ComponentTests
         Assert.Equal(z, t.localScale.z, 3);
     }
 
-    // Job 19.
     [Fact]
     public void SoundManagerSkipsEffectsWhileSoundIsOffFadesMusicAndPlaysCharSounds()
     {
@@ -137,7 +136,7 @@ public class ComponentTests
         World.NoExceptions();
     }
 
-    // Job 20: the scene's score text, glyphs from Resources "Font/g_N", centred.
+    // The scene's score text, glyphs from Resources "Font/g_N", centred.
     [Fact]
     public void BitmapTextDrawsTheScoreAsCentredGlyphSprites()
     {
@@ -192,7 +191,7 @@ public class ComponentTests
         Assert.Equal(new[] { 2f, 6f }, Xs(t));
     }
 
-    // Job 21: kills fill the bar, it drains one by one, a full bar arms the strike; a hit flashes it.
+    // Kills fill the bar, it drains one by one, a full bar arms the strike; a hit flashes it.
     [Fact]
     public void ProgressBarFillsDrainsArmsTheStrikeAndFlashes()
     {
@@ -242,7 +241,7 @@ public class ComponentTests
         World.NoExceptions();
     }
 
-    // Job 22: cards at the centre, halfway out and beyond the scaling range; a drag settles on char 1.
+    // Cards at the centre, halfway out and beyond the scaling range; a drag settles on char 1.
     [Fact]
     public void ScrollControllerMapsPositionToCharSnapsAfterTheDragAndScalesNearCentre()
     {
@@ -300,7 +299,7 @@ public class ComponentTests
         World.NoExceptions();
     }
 
-    // Job 23: what the scene's decorations, overlay, settings and screen hider do on their own.
+    // What the scene's decorations, overlay, settings and screen hider do on their own.
     [Fact]
     public void SceneComponentsResizeShowOverlayWhenArmedToggleSettingsHideForPurchasesAndShowFps()
     {
@@ -455,7 +454,6 @@ public class ComponentTests
         World.NoExceptions();
     }
 
-    // Job 24.
     [Fact]
     public void SizeArithmeticGetOrAddComponentAndMyDebug()
     {
