@@ -304,7 +304,6 @@ public class GameManager : MonoBehaviour {
 		// Slot 3 is checked first, then slot 2, so one swipe kills at most one enemy, the nearest
 		// in that lane.
 		int lastPlace = 3;
-		int lanesCount = 4;
 		
 		if (!_sp.readyForSuperStrike) {
 
@@ -312,7 +311,7 @@ public class GameManager : MonoBehaviour {
 
 			// The loop over all four lanes only acts where i matches direction; it is the same as
 			// checking that lane's slot 3 directly.
-			for (int i = 0; i < lanesCount; i++) {
+			for (int i = 0; i < (int)EnemyController.EnemyDirection.DirectionsNumber; i++) {
 
 				if (_arrayOfDirections [i] [lastPlace] != null && i == (int)direction) {
 				
@@ -553,7 +552,7 @@ public class GameManager : MonoBehaviour {
 
 			for (int i = pos; i >= 0; i--) {
 			
-				for (int j = 0; j < 4; j++) {
+				for (int j = 0; j < (int)EnemyController.EnemyDirection.DirectionsNumber; j++) {
 				
 					if (_arrayOfDirections [j] [i] != null) {
 					
@@ -614,7 +613,7 @@ public class GameManager : MonoBehaviour {
 			// A new enemy spawns unless Range returns 0; with ChanceToPassPlacingNewEnemy = 4,
 			// spawn odds are 3 in 4.
 			if (UnityEngine.Random.Range (0, _sp.ChanceToPassPlacingNewEnemy) != 0) {
-				PlaceEnemyAt (((EnemyController.EnemyDirection)UnityEngine.Random.Range (0, 4)));
+				PlaceEnemyAt (((EnemyController.EnemyDirection)UnityEngine.Random.Range (0, (int)EnemyController.EnemyDirection.DirectionsNumber)));
 			}
 		}
 	}
@@ -701,7 +700,7 @@ public class GameManager : MonoBehaviour {
 		
 		_arrayOfDirections = new List<List<EnemyController>>();
 		
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < (int)EnemyController.EnemyDirection.DirectionsNumber; i++) {
 			List<EnemyController> directionArray = new List<EnemyController>();
 			
 			for (int j = 0; j < 4; j++) {
